@@ -1,0 +1,377 @@
+using Assets.Scripts.Network.Messages;
+using System;
+using System.Net.Sockets;
+using System.Text;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+// State object for receiving data from remote device.
+public class ReceiveState
+{
+    /// <summary>
+    /// Collects the text of one message across several reads until "&lt;EOF&gt;" appears.
+    /// </summary>
+    public StringBuilder response = new StringBuilder();
+}
+/// <summary>
+/// Handles network communication with the game server.
+/// </summary>
+public class GameSessionClient : MonoBehaviour
+{
+  public long GAME_VERSION_NUMBER = 1;
+    private Socket client;
+    /// <summary>
+    /// Size of the read buffer.
+    /// </summary>
+    private const int BufferSize = 512;
+    /// <summary>
+    /// Buffer for incoming packets.
+    /// </summary>
+    private byte[] buffer = new byte[BufferSize];
+    /// <summary>
+    /// Buffer for incoming messages.
+    /// </summary>
+    private readonly Queue<IGameMessage> messageQueue = new Queue<IGameMessage>();
+    /// <summary>
+    /// Both events are raised only from Update on the main thread, never from the socket callbacks.
+    /// </summary>
+    public event OnConnectEvent OnConnect;
+    public event OnMessageEvent OnMessage;
+    public string PlayerName { get; set; }
+    public int PlayerID { get; set; }
+    public int playerHighScore;
+    public int EnemyID { get; set; }
+    public GameType currentGameType;
+  public float gameTime;
+    /// <summary>
+    /// Set on the socket thread and read in Update, so OnConnect fires on the main thread.
+    /// </summary>
+    private bool callOnConnect;
+    private bool connectError;
+    private static Dictionary<string, int> pk;
+    private int newValue = 10;
+
+
+    void Start()
+    {
+        // The client outlives scene loads. Screens find it by the name "GameSessionClient".
+        DontDestroyOnLoad(gameObject);
+        try
+        {
+            client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            // The connect is asynchronous. Start returns at once, and ConnectCallback reports the
+            // result through Update.
+            client.BeginConnect("203.0.113.10", 53195, ConnectCallback, this);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e.ToString());
+        }
+    }
+
+    public void Close()
+    {
+        client.Shutdown(SocketShutdown.Both);
+        client.BeginDisconnect(false, DisconnectCallback, null);
+    }
+
+    private void Update()
+    {
+        // OnConnect is raised without a null check, so raising it with no subscriber throws
+        // NullReferenceException.
+        if (callOnConnect)
+        {
+            callOnConnect = false;
+            OnConnect(connectError);
+        }
+
+        // Dispatches every queued message on the main thread, so handlers may touch Unity objects.
+        // OnMessage needs a subscriber once messages arrive.
+        lock (messageQueue)
+            while (messageQueue.Count > 0)
+            {
+                var message = messageQueue.Dequeue();
+                OnMessage(message);
+            }
+    }
+
+    private void OnDestroy()
+    {
+        // Closes only a socket that is still connected.
+        if (client == null || !client.Connected)
+            return;
+        Close();
+    }
+
+    private void ConnectCallback(IAsyncResult ar)
+    {
+        try
+        {
+            Debug.Log("Socket connected to " + client.RemoteEndPoint);
+            // Starts the read loop. Receive returns without reading if the socket is not
+            // connected.
+            Receive();
+            connectError = false;
+            callOnConnect = true;
+            client.EndConnect(ar);
+        }
+        catch (Exception e)
+        {
+            connectError = true;
+            callOnConnect = true;
+            Debug.Log(e.ToString());
+        }
+
+    }
+
+    private void DisconnectCallback(IAsyncResult ar)
+    {
+        client.EndDisconnect(ar);
+    }
+
+    private void Receive()
+    {
+        try
+        {
+            if (client == null || !client.Connected)
+                return;
+
+            ReceiveState rs = new ReceiveState();
+
+            
+            client.BeginReceive(buffer, 0, BufferSize, 0, ReceiveCallback, rs);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e.ToString());
+        }
+    }
+
+    private void ReceiveCallback(IAsyncResult ar)
+    {
+      string contentString = string.Empty;
+        try
+        {
+            // Read data from the remote device.
+            int bytesRead = client.EndReceive(ar);
+            ReceiveState rs = (ReceiveState)ar.AsyncState;
+            // Zero bytes means the peer closed the connection. The read loop ends here, because
+            // Receive is not called again.
+            if (bytesRead <= 0)
+            {
+                client.Close();
+                return;
+            }
+
+            // Text is decoded as ASCII. A read holds at most 512 bytes, so one message may span
+            // several callbacks.
+            rs.response.Append(Encoding.ASCII.GetString(buffer, 0, bytesRead));
+            contentString = rs.response.ToString();
+
+            // No terminator yet, so reading continues into the same state and the partial data
+            // keeps accumulating.
+            if (contentString.IndexOf("<EOF>") == -1)
+            {
+                // Get the rest of the data.
+                client.BeginReceive(buffer, 0, BufferSize, 0, ReceiveCallback, rs);
+                return;
+            }
+            else
+            {
+                decodeMessage(contentString);
+            }
+
+
+        }
+        catch (Exception e)
+        {
+            Debug.Log(e.ToString());
+            Debug.Log("Failed to read message. Message: " + contentString);
+            // If decoding the whole batch failed, this splits it on "<EOF>" and decodes each piece
+            // on its own, so one bad message does not drop the others.
+            if(contentString.Contains("EOF")){
+                 Debug.Log("END OF FILE PARSEING ERRRRRORRR");
+                 string pattern = "<EOF>";
+                 string[] messages = System.Text.RegularExpressions.Regex.Split(contentString, pattern);
+                 foreach(var m in messages){
+                    try {
+                        decodeMessage(m);
+                    } catch (Exception a){
+                        Debug.Log("Failed to read the split split split message. Message: " + m);
+                    }
+
+                 }
+            }
+        }
+
+        // Starts the next read with a fresh ReceiveState after a complete message or a failure.
+        Receive();
+    }
+
+    /// <summary>
+    /// Converts a given message to a C# object and then puts that object into the queue. Note that messages might come in
+    /// a batch. It automatically splits the messages and converts them.
+    /// </summary>
+    /// <param name="response"></param>
+    private void decodeMessage(string response) {
+        // Messages in a batch are separated by CRLF. Each one is parsed first as
+        // GameReceiveMessage to read "type", then again as its concrete class. Unknown types are
+        // dropped without notice.
+        String pattern = "\r\n";
+
+
+        String[] jsonMessages = System.Text.RegularExpressions.Regex.Split(response, pattern);
+
+        foreach (var message in jsonMessages)
+        {
+
+            // Skips the empty pieces left by a trailing CRLF and the bare terminator.
+            if (message == string.Empty || message == "<EOF>")
+                continue;
+
+            var genericGameRecieve = JsonUtility.FromJson<GameReceiveMessage>(message);
+
+            
+
+            switch (genericGameRecieve.type)
+            {
+                case "train":
+                    {
+                        var trainDispatchMessage = JsonUtility.FromJson<TrainDispatchMessage>(message);
+                        messageQueue.Enqueue(trainDispatchMessage);
+                        break;
+                    }
+                case "trainInit":
+                {
+                      var initTrain = JsonUtility.FromJson<TrainInitMessage>(message);
+                      messageQueue.Enqueue(initTrain);
+                      Debug.Log("Init recieived: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
+                      break;
+                }
+                case "trainPullInto":
+                {
+                      var initTrain = JsonUtility.FromJson<TrainArriveMessage>(message);
+                      messageQueue.Enqueue(initTrain);
+                      Debug.Log("Pull in recieived: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
+                      break;
+                }
+                case "trainPullOutOf":
+                {
+                      var initTrain = JsonUtility.FromJson<TrainDepartMessage>(message);
+                      messageQueue.Enqueue(initTrain);
+                      Debug.Log("Pull Out recieved: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
+                      break;
+                }
+
+                case "spawn_agent":
+                    {
+                        var message1 = JsonUtility.FromJson<CreateAgentMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "spawn_train_agent":
+                    {
+                        var message1 = JsonUtility.FromJson<CreateTrainAgentMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "start_game":
+                    {
+                        var message1 = JsonUtility.FromJson<StartGameMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "player_move":
+                    {
+                        var message1 = JsonUtility.FromJson<PlayerMoveMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "player_bomb":
+                {
+                        var message1 = JsonUtility.FromJson<PlayerBombingMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                }
+                case "game_data":
+                    {
+                        var message1 = JsonUtility.FromJson<GameDataMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                 case "players_waiting":
+                    {
+                        var message1 = JsonUtility.FromJson<PlayerDataResponse>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "turn_state":
+                    {
+                        var message1 = JsonUtility.FromJson<TurnStateMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "ticket_booth_send":
+                    {
+                        var message1 = JsonUtility.FromJson<TicketBoothSend>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "ticket_booth_next_customer":
+                    {
+                        var message1 = JsonUtility.FromJson<TicketBoothGoTo>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "game_over":
+                    {
+                        var message1 = JsonUtility.FromJson<GameOverMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+                case "login_result":
+                    {
+                        var message1 = JsonUtility.FromJson<LoginResMessage>(message);
+                        messageQueue.Enqueue(message1);
+                        break;
+                    }
+
+
+            }
+        }
+    }
+
+    /// <summary>
+    /// JsonUtility writes only serialisable fields, not properties. No terminator or separator is
+    /// appended.
+    /// </summary>
+    public void Send(IGameMessage message)
+    {
+        Send(JsonUtility.ToJson(message));
+    }
+    private void Send(string data)
+    {
+        // Messages sent before the connection is made or after it is closed are dropped without
+        // notice.
+        if (client == null || !client.Connected)
+            return;
+
+        // ASCII encoding turns any non-ASCII character, for example in a name, into '?'.
+        byte[] byteData = Encoding.ASCII.GetBytes(data);
+        client.BeginSend(byteData, 0, byteData.Length, 0, SendCallback, this);
+    }
+
+    private void SendCallback(IAsyncResult ar)
+    {
+        try
+        {
+            var bytesSent = client.EndSend(ar);
+        }
+        catch (Exception e)
+        {
+            Debug.Log(e.ToString());
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using TreeSharpPlus;
+using myNameSpace;
+
+public class GuardBehaviorTree : MonoBehaviour {
+}
