@@ -1,4 +1,5 @@
 using Assets.Scripts.Network.Messages;
+using Assets.Scripts.AI.Controllers;
 using System;
 using System.Net.Sockets;
 using System.Text;
@@ -62,7 +63,9 @@ public class GameSessionClient : MonoBehaviour
             client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             // The connect is asynchronous. Start returns at once, and ConnectCallback reports the
             // result through Update.
-            client.BeginConnect("203.0.113.10", 53195, ConnectCallback, this);
+            // GAME_SERVER ("host:port") points the client at another server.
+            string[] server = (Environment.GetEnvironmentVariable("GAME_SERVER") ?? "203.0.113.10:53195").Split(':');
+            client.BeginConnect(server[0], int.Parse(server[1]), ConnectCallback, this);
         }
         catch (Exception e)
         {

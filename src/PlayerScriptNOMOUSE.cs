@@ -682,7 +682,7 @@ Timer endTimer =
     {
         List<GameObject> adjacentNodes = Nodes[nodeIndex].GetComponent<NodeScript>().adjacentNodes;
         int position = 0; //<-- looping thru
-        b.ForEach(button => button.gameObject.SetActive(false));
+        System.Array.ForEach(b, button => button.gameObject.SetActive(false));
         foreach (Button button in b)
         {
             if (position < currNodeAdjSize)
