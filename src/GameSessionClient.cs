@@ -182,7 +182,9 @@ public class GameSessionClient : MonoBehaviour
             }
             else
             {
-                decodeMessage(contentString);
+                // Update reads the queue under the same lock on the main thread.
+                lock (messageQueue)
+                    decodeMessage(contentString);
             }
 
 
@@ -218,10 +220,11 @@ public class GameSessionClient : MonoBehaviour
     /// </summary>
     /// <param name="response"></param>
     private void decodeMessage(string response) {
-        // Messages in a batch are separated by CRLF. Each one is parsed first as
-        // GameReceiveMessage to read "type", then again as its concrete class. Unknown types are
-        // dropped without notice.
-        String pattern = "\r\n";
+        // Messages in a batch are separated by CRLF, and batches that arrive together by "<EOF>".
+        // Each one is parsed first as GameReceiveMessage to read "type", then again as its
+        // concrete class. Unknown types are dropped without notice, and a message that is not
+        // JSON is logged and skipped.
+        String pattern = "\r\n|<EOF>";
 
 
         String[] jsonMessages = System.Text.RegularExpressions.Regex.Split(response, pattern);
@@ -233,7 +236,16 @@ public class GameSessionClient : MonoBehaviour
             if (message == string.Empty || message == "<EOF>")
                 continue;
 
-            var genericGameRecieve = JsonUtility.FromJson<GameReceiveMessage>(message);
+            GameReceiveMessage genericGameRecieve;
+            try
+            {
+                genericGameRecieve = JsonUtility.FromJson<GameReceiveMessage>(message);
+            }
+            catch (Exception e)
+            {
+                Debug.Log("Failed to read message: " + message);
+                continue;
+            }
 
             
 
