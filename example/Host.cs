@@ -37,12 +37,27 @@ public class Host
         if (wait > 0) Thread.Sleep((int)wait);
         clock.Restart();
         Engine.Step(FrameTime);
+        ShowArrow();
         foreach (Text t in Engine.SceneComponents<Text>())
         {
             if (shown.TryGetValue(t, out string before) && before == t.text) continue;
             shown[t] = t.text;
             if (!string.IsNullOrEmpty(t.text)) output.WriteLine(t.name + ": " + t.text);
         }
+    }
+
+    string arrowAt;
+
+    /// <summary>The choice that the GUIArrow stands beside: the button whose lower-left corner it is on.</summary>
+    void ShowArrow()
+    {
+        Image arrow = Engine.SceneComponents<Image>().FirstOrDefault(i => i.name == "GUIArrow");
+        string at = arrow == null ? null : Engine.SceneComponents<Button>()
+            .Where(b => b.transform is RectTransform r && Vector3.Distance(arrow.transform.position,
+                r.position - new Vector3(r.sizeDelta.x * r.lossyScale.x, r.sizeDelta.y * r.lossyScale.y, 0) / 2) < 0.01f)
+            .Select(b => b.GetComponentInChildren<Text>()?.text).FirstOrDefault();
+        if (at != arrowAt && at != null) output.WriteLine("> " + at);
+        arrowAt = at;
     }
 
     public void Run(float seconds)

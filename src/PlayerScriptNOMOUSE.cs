@@ -38,6 +38,8 @@ public class PlayerScriptNoMouse : MonoBehaviour
 
     private GameSessionClient sessionClient;
     private System.Diagnostics.Stopwatch timer;
+    // Made once, when a winner is known, and kept so that it is not collected before it fires.
+    private Timer endTimer;
 
 
     // Use this for initialization
@@ -58,8 +60,8 @@ public class PlayerScriptNoMouse : MonoBehaviour
         if (nodesInitialized) 
         {
             UpdatePanel();
-            // Turn logic runs only while no winner exists. The end-of-game block below runs on
-            // every frame once one does.
+            // Turn logic runs only while no winner exists. The end-of-game block below runs once
+            // one does.
             if (TurnState.winner == null)
             {
                 switch (sessionClient.currentGameType)
@@ -86,7 +88,8 @@ public class PlayerScriptNoMouse : MonoBehaviour
 
         }
 
-        if (TurnState.winner != null)
+        // The end of the game runs once; the kept timer marks it as done.
+        if (TurnState.winner != null && endTimer == null)
         {
             // Hide UI
             b[0].gameObject.transform.parent.gameObject.SetActive(false);
@@ -127,7 +130,7 @@ AutoResetEvent autoEvent = new AutoResetEvent(false);
 GameEnder gameEnder = new GameEnder(sessionClient);
 
 // Create a timer that waits 2000 ms, then ends the game once.
-Timer endTimer = 
+endTimer = 
     new Timer(gameEnder.terminateGame, 
                autoEvent, 2000, Timeout.Infinite);
         }

@@ -46,6 +46,8 @@ public sealed class Station : IDisposable
 
     public void Dispose()
     {
+        // A game that has ended closes its session on a timer: let it fire before the next test.
+        if (TurnState.winner != null) Reach("LoginUP", 5f);
         Server.Stop();
         Engine.Reset();
     }

@@ -16,7 +16,7 @@ namespace UnityEngine
     /// </summary>
     public static class Engine
     {
-        static readonly object sync = new object();
+        internal static readonly object sync = new object();
         static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<(MonoBehaviour owner, string method, float due, float rate)> invokes = new List<(MonoBehaviour, string, float, float)>();
@@ -59,10 +59,10 @@ namespace UnityEngine
         /// <summary>Every live object of the scene, roots and their children, in creation order.</summary>
         public static List<GameObject> SceneObjects()
         {
-            GameObject[] top;
-            lock (sync) top = roots.Where(r => !r.isPrefab && !r.destroyed && r.transform.parent == null).ToArray();
             var all = new List<GameObject>();
-            foreach (GameObject r in top) AddTree(r, all);
+            lock (sync)
+                foreach (GameObject r in roots.Where(r => !r.isPrefab && !r.destroyed && r.transform.parent == null).ToArray())
+                    AddTree(r, all);
             return all;
         }
 
@@ -97,7 +97,7 @@ namespace UnityEngine
 
         static void MarkDestroyed(GameObject go)
         {
-            foreach (Transform child in go.transform) MarkDestroyed(child.gameObject);
+            foreach (Transform child in go.transform) MarkDestroyed(child.owner);
             foreach (Component c in go.components) c.destroyed = true;
             go.destroyed = true;
         }
@@ -162,10 +162,10 @@ namespace UnityEngine
                 return;
             }
             var go = (GameObject)o;
-            foreach (Transform child in go.transform) DestroyNow(child.gameObject);
+            foreach (Transform child in go.transform) if (!child.destroyed) DestroyNow(child.owner);
             foreach (MonoBehaviour m in go.components.OfType<MonoBehaviour>().ToArray())
                 if (m.awoken) Call(m, "OnDestroy");
-            go.transform.parent?.children.Remove(go.transform);
+            lock (sync) go.transform.parent?.children.Remove(go.transform);
             MarkDestroyed(go);
             lock (sync) roots.Remove(go);
         }
@@ -213,6 +213,7 @@ namespace UnityEngine
             var now = new HashSet<(Collider, Collider)>();
             foreach (Collider owner in colliders)
             {
+                if (!owner.owner.components.Any(c => c is MonoBehaviour)) continue;
                 Bounds b = owner.bounds;
                 foreach (Collider other in colliders)
                 {
@@ -293,6 +294,7 @@ namespace UnityEngine
             try { copy = CopyTree(source, map); }
             finally { Cloning = false; }
             copy.transform.SetParent(null, false);
+            copy.name = source.name + "(Clone)";
             copy.transform.localPosition = source.transform.position;
             copy.transform.localRotation = source.transform.rotation;
             foreach (var pair in map)

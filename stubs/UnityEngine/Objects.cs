@@ -224,9 +224,12 @@ namespace UnityEngine
         {
             Vector3 p = position;
             Quaternion r = rotation;
-            parentTransform?.children.Remove(this);
-            parentTransform = newParent;
-            newParent?.children.Add(this);
+            lock (Engine.sync)
+            {
+                parentTransform?.children.Remove(this);
+                parentTransform = newParent;
+                newParent?.children.Add(this);
+            }
             if (worldPositionStays) { position = p; rotation = r; }
         }
 
@@ -272,7 +275,7 @@ namespace UnityEngine
 
         public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
 
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+        public IEnumerator GetEnumerator() { lock (Engine.sync) return children.ToList().GetEnumerator(); }
     }
 
     public class RectTransform : Transform
