@@ -75,8 +75,17 @@ public class GameSessionClient : MonoBehaviour
 
     public void Close()
     {
-        client.Shutdown(SocketShutdown.Both);
-        client.BeginDisconnect(false, DisconnectCallback, null);
+        // Shutting down ends the pending read, whose callback may close the socket before the
+        // disconnect starts; that is logged, as in the other socket calls.
+        try
+        {
+            client.Shutdown(SocketShutdown.Both);
+            client.BeginDisconnect(false, DisconnectCallback, null);
+        }
+        catch (Exception e)
+        {
+            Debug.Log(e.ToString());
+        }
     }
 
     private void Update()
@@ -130,7 +139,14 @@ public class GameSessionClient : MonoBehaviour
 
     private void DisconnectCallback(IAsyncResult ar)
     {
-        client.EndDisconnect(ar);
+        try
+        {
+            client.EndDisconnect(ar);
+        }
+        catch (Exception e)
+        {
+            Debug.Log(e.ToString());
+        }
     }
 
     private void Receive()

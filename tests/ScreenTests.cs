@@ -131,13 +131,7 @@ public class ScreenTests
     public void AIWaitingRoomStartsAgainstTheAI()
     {
         using var s = new Station();
-        s.LogIn();
-        s.Host.Frame();
-        s.Host.Click("PlayAI");
-        Assert.True(s.Reach("AIWaiting"));
-        s.Host.Frame();
-        s.Host.Click("Defender");
-        Assert.True(s.Reach("Train Station"));
+        s.PlayAgainstAI("Defender");
         Assert.Contains("Starting game with " + Server.AiName, s.Screen.ToString());
     }
 

@@ -44,6 +44,18 @@ public sealed class Station : IDisposable
         if (!Reach(scene)) throw new Exception("no " + scene + ": " + Screen);
     }
 
+    /// <summary>From MainMenu through AIWaiting to the Train Station, playing the side given.</summary>
+    public void PlayAgainstAI(string side)
+    {
+        LogIn();
+        Host.Frame();
+        Host.Click("PlayAI");
+        if (!Reach("AIWaiting")) throw new Exception("no AIWaiting: " + Screen);
+        Host.Frame();
+        Host.Click(side);
+        if (!Reach("Train Station")) throw new Exception("no Train Station: " + Screen);
+    }
+
     public void Dispose()
     {
         // A game that has ended closes its session on a timer: let it fire before the next test.

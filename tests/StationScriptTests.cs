@@ -47,6 +47,7 @@ public class StationScriptTests : System.IDisposable
         agent.GetComponent<CrowdAgentNonBT>().goal = new GameObject("Goal").transform;
         spawner.agentPrefab = agent;
         spawner.wanderpoints = new[] { At("W0", new Vector3(5, 0, 0)), At("W1", new Vector3(6, 0, 0)) };
+        spawner.train1doors = spawner.train2doors = spawner.train3doors = new[] { At("Door0", new Vector3(0, 0, 9)), At("Door1", new Vector3(1, 0, 9)) };
         spawner.crowdDesiredSize = 1;
         Frames(1);
         trains[1].isAtStation = true;

@@ -148,13 +148,7 @@ public class TrainStationTests
     public void TheAIDefenderMovesEachTurnAndHasNoBomb()
     {
         using var s = new Station();
-        s.LogIn();
-        s.Host.Frame();
-        s.Host.Click("PlayAI");
-        Assert.True(s.Reach("AIWaiting"));
-        s.Host.Frame();
-        s.Host.Click("Attacker");
-        Assert.True(s.Reach("Train Station"));
+        s.PlayAgainstAI("Attacker");
         Assert.True(s.Host.RunUntil(() => Choices.nodesInitialized));
         Assert.True(Other.isAIControlled);
         Assert.True(s.Host.RunUntil(() => Other.moved));
@@ -169,13 +163,7 @@ public class TrainStationTests
     public void AsDefenderAgainstTheAIThereIsNoBombChoice()
     {
         using var s = new Station();
-        s.LogIn();
-        s.Host.Frame();
-        s.Host.Click("PlayAI");
-        Assert.True(s.Reach("AIWaiting"));
-        s.Host.Frame();
-        s.Host.Click("Defender");
-        Assert.True(s.Reach("Train Station"));
+        s.PlayAgainstAI("Defender");
         Assert.True(s.Host.RunUntil(() => Choices.nodesInitialized));
         s.Host.Frame();
         string[] captions = Captions();
