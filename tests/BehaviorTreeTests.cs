@@ -38,14 +38,20 @@ public class BehaviorTreeTests : System.IDisposable
         return done();
     }
 
+    CrowdAgentBehaviorTree CrowdTree(GameObject agent, Vector3 wander)
+    {
+        var tree = agent.AddComponent<CrowdAgentBehaviorTree>();
+        tree.crowdAgent = agent;
+        tree.gameInfo = info.gameObject;
+        tree.wander = Point("Wander", wander);
+        return tree;
+    }
+
     [Fact]
     public void CrowdAgentWalksToItsTargetAndLeaves()
     {
         GameObject agent = Character("Agent", Vector3.zero);
-        var tree = agent.AddComponent<CrowdAgentBehaviorTree>();
-        tree.crowdAgent = agent;
-        tree.gameInfo = info.gameObject;
-        tree.wander = Point("Wander", new Vector3(10, 0, 0));
+        CrowdAgentBehaviorTree tree = CrowdTree(agent, new Vector3(10, 0, 0));
         Engine.Step(0.1f);
         Assert.True(Run(() => agent.GetComponent<NavMeshAgent>().velocity.magnitude > 0));
         Vector3 last = Vector3.zero;
@@ -57,10 +63,7 @@ public class BehaviorTreeTests : System.IDisposable
     public void CrowdAgentSitsOnItsChairFirst()
     {
         GameObject agent = Character("Agent", Vector3.zero);
-        var tree = agent.AddComponent<CrowdAgentBehaviorTree>();
-        tree.crowdAgent = agent;
-        tree.gameInfo = info.gameObject;
-        tree.wander = Point("Wander", new Vector3(10, 0, 0));
+        CrowdAgentBehaviorTree tree = CrowdTree(agent, new Vector3(10, 0, 0));
         tree.chair = Point("Chair", new Vector3(0, 0, 4));
         Animator anim = agent.GetComponent<Animator>();
         Assert.True(Run(() => anim.GetBool("Sitting")));
@@ -75,10 +78,7 @@ public class BehaviorTreeTests : System.IDisposable
         Point("FarExit", new Vector3(-30, 0, 0), "wanderpoint");
         Transform exit = Point("NearExit", new Vector3(0, 0, -8), "wanderpoint");
         GameObject agent = Character("Agent", Vector3.zero);
-        var tree = agent.AddComponent<CrowdAgentBehaviorTree>();
-        tree.crowdAgent = agent;
-        tree.gameInfo = info.gameObject;
-        tree.wander = Point("Wander", new Vector3(40, 0, 0));
+        CrowdTree(agent, new Vector3(40, 0, 0));
         Run(() => agent.transform.position.x > 2);
         info.currArc = StoryArcs.CROWDFLEE;
         Assert.True(Run(() => agent.GetComponent<NavMeshAgent>().speed == 6.6f));

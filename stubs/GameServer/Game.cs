@@ -80,8 +80,8 @@ public partial class Game
                 Loaded(c);
                 break;
             case "ACTION":
-                Side actor = Sender(c, m);
-                if ((int?)m["playerId"] is int id && id != actor.Id) actor = id == attacker.Id ? attacker : defender;
+                int? id = (int?)m["playerId"];
+                Side actor = id == attacker.Id ? attacker : id == defender.Id ? defender : Sender(c, m);
                 actor.Acted = true;
                 if ((string)m["actionType"] == "BOMB")
                 {
