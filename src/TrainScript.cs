@@ -28,6 +28,8 @@ public class TrainScript : MonoBehaviour {
     private GameSessionClient sessionClient;
     private TrainState currentTrainState;
     private SessionMessenger sessionMessenger;
+    // Held here, so that a timer is not collected before it fires.
+    private Timer messageTimer;
 
     // Use this for initialization
     void Start () {
@@ -58,7 +60,7 @@ public class TrainScript : MonoBehaviour {
         sessionMessenger.setMessage(myMessage);
         // The send runs on a thread-pool timer thread, not the main thread; a period of -1 makes
         // it fire once.
-        Timer messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
+        messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
     }
 
     public void trainIsInitialized(int trainNumber)
@@ -67,7 +69,7 @@ public class TrainScript : MonoBehaviour {
         currentTrainState = TrainState.INIT;        
         TrainMessage myMessage = new TrainMessage(sessionClient.PlayerID, "INIT", trainNumber);        
         sessionMessenger.setMessage(myMessage);
-        Timer messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
+        messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
     }    
 
     public void atEndOfLine(int trainNumber)
@@ -76,7 +78,7 @@ public class TrainScript : MonoBehaviour {
         currentTrainState = TrainState.END_OF_LINE;        
         TrainMessage myMessage = new TrainMessage(sessionClient.PlayerID, "END_OF_LINE", trainNumber);        
         sessionMessenger.setMessage(myMessage);
-        Timer messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
+        messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
     }
 
     /// <summary>

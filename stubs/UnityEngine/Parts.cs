@@ -158,7 +158,8 @@ namespace UnityEngine
             if (clip != null && speed > 0 && clip.length > 0)
             {
                 float from = time, to = time + dt * speed;
-                foreach (AnimationEvent e in clip.events.Where(e => e.time >= from && e.time < to).ToList())
+                // An event at the time the clip stands on has fired already, unless the clip is at its start.
+                foreach (AnimationEvent e in clip.events.Where(e => (e.time > from || from == 0) && e.time < to).ToList())
                 {
                     if (destroyed || speed <= 0) break;
                     time = e.time;
