@@ -116,20 +116,92 @@ public static partial class Scenes
         return avatar;
     }
 
-    /// <summary>The crowd's spawner, the ticket line and the trains.</summary>
+    /// <summary>How many kinds of commuter the crowd's spawner holds, as its array is sized.</summary>
+    public const int CrowdTypes = 14;
+    public const float PlatformSpacing = 14f;
+
+    static GameObject At(string name, Vector3 position, Vector3 size, params Type[] components)
+    {
+        var go = new GameObject(name, components.Prepend(typeof(Collider)).ToArray());
+        go.transform.position = position;
+        go.GetComponent<Collider>().size = size;
+        return go;
+    }
+
+    /// <summary>
+    /// The crowd's spawner, the ticket line and the trains. A wander point stands in each node;
+    /// the line runs from its start east of the nodes to its head by the booths; the three
+    /// platforms lie south of the nodes, each beside its train's doors.
+    /// </summary>
     static void StationLife(GameObject eventManager)
     {
         var spawner = new GameObject("CrowdSpawner").AddComponent<CrowdSpawner>();
         spawner.eventManager = eventManager;
+        GameObject ragdoll = Engine.Prefab("Ragdoll", typeof(MeshRenderer));
+        for (int i = 0; i < CrowdTypes; i++)
+        {
+            GameObject commuter = Engine.Prefab("Commuter" + i, typeof(NavMeshAgent), typeof(Animator), typeof(Collider), typeof(CrowdAgentNonBT), typeof(AgentScript));
+            commuter.tag = "crowdagent";
+            commuter.GetComponent<Collider>().size = new Vector3(1, 2, 1);
+            commuter.GetComponent<CrowdAgentNonBT>().ragver = ragdoll;
+            spawner.crowdPrefabs[i] = commuter;
+        }
+        spawner.wanderPoints = Enumerable.Range(0, Names.NODES.Length)
+            .Select(i => { var w = new GameObject("Wander" + i); w.transform.position = NodePosition(i) + new Vector3(2, 0, 2); return w; }).ToArray();
 
-        GameObject lineManager = new GameObject("LineManager");
-        lineManager.AddComponent<LineManager>();
+        GameObject lineManager = At("LineManager", new Vector3(41.5f, 0, -3), new Vector3(2, 4, 2));
+        LineManager line = lineManager.AddComponent<LineManager>();
+        spawner.lineStart = lineManager.transform;
+        for (int n = 1; n <= 32; n++)
+        {
+            GameObject place = At(n.ToString(), new Vector3(24 + (32 - n) * 0.5f, 0, -3), new Vector3(0.5f, 4, 0.5f));
+            if (n == 32) place.AddComponent<LineHead>();
+        }
         string[] booths = { "TicketBoothOne", "TicketBoothTwo", "TicketBoothThree" };
         for (int i = 0; i < booths.Length; i++)
-            new GameObject(booths[i]).AddComponent<TicketBooth>().boothNumber = i;
-        new GameObject("32").AddComponent<LineHead>();
+            At(booths[i], new Vector3(21 + 3 * i, 0, -7), new Vector3(2, 4, 2), typeof(TicketBooth)).GetComponent<TicketBooth>().boothNumber = i;
 
-        for (int i = 1; i <= GameEvents.MAX_TRAINS; i++)
-            new GameObject("Train" + i, typeof(Animator), typeof(TrainScript));
+        var doors = new GameObject[GameEvents.MAX_TRAINS][];
+        line.platform = new GameObject[GameEvents.MAX_TRAINS];
+        for (int t = 1; t <= GameEvents.MAX_TRAINS; t++)
+        {
+            float x = (t - 1) * PlatformSpacing;
+            GameObject train = new GameObject("Train" + t, typeof(Animator), typeof(TrainScript));
+            train.transform.position = new Vector3(x, 0, -9);
+            train.GetComponent<Animator>().clip = TrainRun(t);
+            doors[t - 1] = new[] { -2f, 2f }.Select(dx =>
+            {
+                doorScript door = At("Train" + t + "Door" + (dx < 0 ? "A" : "B"), new Vector3(x + dx, 0, -10), new Vector3(3, 4, 3), typeof(doorScript)).GetComponent<doorScript>();
+                door.doorl = new GameObject("DoorL", typeof(Animator));
+                door.doorr = new GameObject("DoorR", typeof(Animator));
+                door.doorl.transform.SetParent(door.transform, false);
+                door.doorr.transform.SetParent(door.transform, false);
+                return door.gameObject;
+            }).ToArray();
+            GameObject platform = At("Platform" + t, new Vector3(x, 0, -14), new Vector3(6, 4, 4));
+            StationCrowdManagerScript boarding = platform.AddComponent<StationCrowdManagerScript>();
+            boarding.train = train;
+            boarding.traindoors = doors[t - 1].Select(d => d.transform).ToArray();
+            boarding.waitpoints = new[] { -2f, 0f, 2f }.Select(dx => { var w = new GameObject("Wait" + t); w.transform.position = new Vector3(x + dx, 0, -15); return w.transform; }).ToArray();
+            line.platform[t - 1] = platform;
+        }
+        spawner.train1 = line.platform[0].GetComponent<StationCrowdManagerScript>().train;
+        spawner.trainPoint = line.platform[0];
+        spawner.train1Doors = doors[0];
+        spawner.train2Doors = doors[1];
+        spawner.train3Doors = doors[2];
+    }
+
+    /// <summary>
+    /// What Unity's animation of a train does: from the start of its line to the platform, where
+    /// it stands (isAtStation), then on to the end of its line, calling TrainScript as it goes.
+    /// </summary>
+    static AnimationClip TrainRun(int train)
+    {
+        var clip = new AnimationClip { length = 10f };
+        foreach (var (time, call) in new[] { (0.5f, "trainIsInitialized"), (4f, "holdAtStation"), (8f, "atEndOfLine") })
+            clip.AddEvent(new AnimationEvent { time = time, functionName = call, intParameter = train });
+        clip.curves.Add(new AnimationCurve { type = typeof(TrainScript), field = "isAtStation", from = 4f, to = 5f });
+        return clip;
     }
 }

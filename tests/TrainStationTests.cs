@@ -128,12 +128,19 @@ public class TrainStationTests
         PeerActs(peer, data, "STAY", (int)data["playerLocation"]);
         Assert.True(s.Host.RunUntil(() => Station.Text("HelpText2") == "Setting up bomb now. 1 more turns to success."));
         peer.Await("\"turn\":2");
+        // Someone walking well inside the bomb's node, who will not have left it by the end.
+        NodeCounter bombed = Local.currentLoc.GetComponent<NodeCounter>();
+        Assert.True(s.Host.RunUntil(() => bombed.agents.Any(a => Vector3.Distance(a.transform.position, bombed.transform.position) < 3f
+            && a.GetComponent<UnityEngine.AI.NavMeshAgent>().remainingDistance > 2f), 40f));
+        var crowd = bombed.agents.ToList();
         PeerActs(peer, data, "STAY", (int)data["playerLocation"]);
         Assert.True(s.Host.RunUntil(() => TurnState.winner != null));
         s.Host.Frame();
         Assert.Equal("VICTORY! Congratulations on crushing bob, ada.", Station.Text("HelpText"));
         Assert.NotNull(GameObject.Find("Explosion(Clone)"));
         Assert.Null(GameObject.Find("Bomb(Clone)"));
+        Assert.All(crowd, a => Assert.True(a == null));
+        Assert.True(Engine.SceneObjects().Count(o => o.name == "Ragdoll(Clone)") >= crowd.Count);
         int score = MainMenu.highScore;
         s.Host.Run(0.5f);
         Assert.Equal(score, MainMenu.highScore);

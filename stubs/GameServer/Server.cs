@@ -97,11 +97,15 @@ public partial class Server
     /// <summary>How many attacker avatars the example's station holds.</summary>
     public const int AttackerTypes = 2;
     public const int NodeCount = 10;
+    /// <summary>The example station's crowd: kinds of commuter, wander points (one in each node and
+    /// Outside), trains with their doors and platforms, and ticket booths.</summary>
+    public const int CrowdTypes = 14, WanderPoints = NodeCount + 1, Trains = 3, DoorsPerTrain = 2, Booths = 3;
 
     readonly Settings settings;
     readonly TcpListener listener;
     readonly List<Connection> waiting = new();
-    readonly object sync = new();
+    readonly List<Connection> connections = new();
+    internal readonly object sync = new();
     readonly Random random;
     int nextId = 1;
 
@@ -121,7 +125,12 @@ public partial class Server
         Log("listening on 127.0.0.1:" + Port);
     }
 
-    public void Stop() => listener.Stop();
+    /// <summary>Stops listening and closes its clients' connections, which ends their games.</summary>
+    public void Stop()
+    {
+        listener.Stop();
+        lock (sync) connections.ForEach(c => c.Close());
+    }
 
     static void Log(string line) => Console.WriteLine("[server] " + line);
 
@@ -132,6 +141,7 @@ public partial class Server
             while (true)
             {
                 var c = new Connection(listener.AcceptTcpClient());
+                lock (sync) connections.Add(c);
                 new Thread(() => Read(c)) { IsBackground = true }.Start();
             }
         }
