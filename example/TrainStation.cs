@@ -130,8 +130,8 @@ public static partial class Scenes
 
     /// <summary>
     /// The crowd's spawner, the ticket line and the trains. A wander point stands in each node;
-    /// the line runs from its start east of the nodes to its head by the booths; the three
-    /// platforms lie south of the nodes, each beside its train's doors.
+    /// the line runs west from its start, along the nodes' southern edge, to its head by the
+    /// booths; the three platforms lie south of them, each beside its train's doors.
     /// </summary>
     static void StationLife(GameObject eventManager)
     {
