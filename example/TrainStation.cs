@@ -56,9 +56,7 @@ public static partial class Scenes
         foreach (NodeCounter c in counters) c.probability = 1f / Math.Max(1, c.adj.Count + 1);
         int mostNeighbours = counters.Max(c => c.adj.Count);
 
-        GameObject ticketing = new GameObject("TicketingArea", typeof(Collider));
-        ticketing.transform.position = NodePosition(2);
-        ticketing.GetComponent<Collider>().size = new Vector3(3, 4, 3);
+        At("TicketingArea", NodePosition(2), new Vector3(3, 4, 3));
 
         for (int i = 0; i < mostNeighbours; i++)
         {
@@ -120,6 +118,13 @@ public static partial class Scenes
     public const int CrowdTypes = 14;
     public const float PlatformSpacing = 14f;
 
+    static Transform Point(string name, Vector3 position)
+    {
+        var go = new GameObject(name);
+        go.transform.position = position;
+        return go.transform;
+    }
+
     static GameObject At(string name, Vector3 position, Vector3 size, params Type[] components)
     {
         var go = new GameObject(name, components.Prepend(typeof(Collider)).ToArray());
@@ -147,7 +152,7 @@ public static partial class Scenes
             spawner.crowdPrefabs[i] = commuter;
         }
         spawner.wanderPoints = Enumerable.Range(0, Names.NODES.Length)
-            .Select(i => { var w = new GameObject("Wander" + i); w.transform.position = NodePosition(i) + new Vector3(2, 0, 2); return w; }).ToArray();
+            .Select(i => Point("Wander" + i, NodePosition(i) + new Vector3(2, 0, 2)).gameObject).ToArray();
 
         GameObject lineManager = At("LineManager", new Vector3(41.5f, 0, -3), new Vector3(2, 4, 2));
         LineManager line = lineManager.AddComponent<LineManager>();
@@ -182,7 +187,7 @@ public static partial class Scenes
             StationCrowdManagerScript boarding = platform.AddComponent<StationCrowdManagerScript>();
             boarding.train = train;
             boarding.traindoors = doors[t - 1].Select(d => d.transform).ToArray();
-            boarding.waitpoints = new[] { -2f, 0f, 2f }.Select(dx => { var w = new GameObject("Wait" + t); w.transform.position = new Vector3(x + dx, 0, -15); return w.transform; }).ToArray();
+            boarding.waitpoints = new[] { -2f, 0f, 2f }.Select(dx => Point("Wait" + t, new Vector3(x + dx, 0, -15))).ToArray();
             line.platform[t - 1] = platform;
         }
         spawner.train1 = line.platform[0].GetComponent<StationCrowdManagerScript>().train;

@@ -171,7 +171,11 @@ public partial class Server
             }
         }
         catch (Exception) { }
-        lock (sync) waiting.Remove(c);
+        lock (sync)
+        {
+            waiting.Remove(c);
+            connections.Remove(c);
+        }
         c.Close();
     }
 
