@@ -73,6 +73,22 @@ public class TrainStationTests
         Assert.True(s.Host.RunUntil(() => TurnState.turn == 2));
         Assert.False(Local.moved);
         Assert.False(Other.moved);
+
+        // The attacker's avatar, with its stopping distance, ends each walk and its ARRIVAL ends the turn.
+        for (int turn = 2; turn < 12; turn++)
+        {
+            int choice = System.Array.FindIndex(Captions(), c => c.StartsWith("Go To ") && !c.StartsWith("Go To " + Other.currentLoc.name + " ("));
+            for (int i = 0; i < choice; i++)
+            {
+                s.Host.Press("DownArrow");
+                s.Host.Frame();
+            }
+            s.Host.Press("Space");
+            Assert.True(s.Host.RunUntil(() => Local.moved && Local.walking));
+            Assert.True(s.Host.RunUntil(() => Local.arrived, 30f), "turn " + turn + ": the walk never ended");
+            PeerActs(peer, data, "STAY", (int)data["playerLocation"]);
+            Assert.True(s.Host.RunUntil(() => TurnState.turn == turn + 1));
+        }
     }
 
     [Fact]

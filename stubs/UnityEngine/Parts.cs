@@ -246,7 +246,7 @@ namespace UnityEngine.AI
             if (!isActiveAndEnabled || !walking || isStopped) { velocity = Vector3.zero; return; }
             Vector3 to = target - transform.position;
             float distance = to.magnitude;
-            if (distance <= Math.Max(stoppingDistance, 0.01f))
+            if (distance - stoppingDistance <= 0.01f)
             {
                 remaining = distance;
                 walking = false;
