@@ -71,13 +71,13 @@ public class SpawnerScriptNonBT : MonoBehaviour {
 			// Thresholds cascade. If train1 is absent, r below 0.3333 goes to train2 when train2
 			// is present, so wander points get at least half.
 			if(r<0.166f && train1InStation){
-				walkTo = train1doors[(UnityEngine.Random.Range(0, train1doors.Length-1))].transform;
+				walkTo = train1doors[(UnityEngine.Random.Range(0, train1doors.Length))].transform;
 			} else if (r < 0.3333f && train2InStation) {
-				walkTo = train2doors[(UnityEngine.Random.Range(0, train2doors.Length-1))].transform;
+				walkTo = train2doors[(UnityEngine.Random.Range(0, train2doors.Length))].transform;
 			} else if (r < 0.5f && train3InStation){
-				walkTo = train3doors[(UnityEngine.Random.Range(0, train3doors.Length-1))].transform;
+				walkTo = train3doors[(UnityEngine.Random.Range(0, train3doors.Length))].transform;
 			} else {
-				walkTo = wanderpoints[(UnityEngine.Random.Range(0, wanderpoints.Length-1))].transform;
+				walkTo = wanderpoints[(UnityEngine.Random.Range(0, wanderpoints.Length))].transform;
 			}
 			GameObject newagent = Instantiate (agentPrefab, walkTo.position, Quaternion.identity);
 				// About 20% of spawns head for the line.

@@ -15,9 +15,9 @@ public class StationCrowdManagerScript : MonoBehaviour {
     public GameObject train;
 	// Use this for initialization
 	void Start () {
-        // Highest valid index of each array, used as the upper bound for the random picks below.
-        wlen = waitpoints.Length - 1;
-        tlen = traindoors.Length - 1;
+        // Length of each array, the exclusive upper bound for the random picks below.
+        wlen = waitpoints.Length;
+        tlen = traindoors.Length;
 	}
 	
 	// Update is called once per frame
