@@ -12,6 +12,7 @@ public static class Program
             Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:53195");
         var host = new Host(Console.Out);
         host.Load(args.Length > 0 ? string.Join(" ", args) : "LoginUP");
+        host.Frame(); // builds the first scene before any command looks for its objects
 
         var commands = new BlockingCollection<string>();
         new Thread(() =>
