@@ -75,4 +75,11 @@ public class AIWaitingRoom : MonoBehaviour
         }
     }
 
+    // The session client outlives this scene, so the handler leaves it with the scene.
+    void OnDestroy()
+    {
+        if (sessionClient != null)
+            sessionClient.OnMessage -= OnNetworkMessage;
+    }
+
 }

@@ -110,9 +110,12 @@ public class GameSessionClient : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Closes only a socket that is still connected.
+        // A socket that is not connected, still connecting or failed, is closed at once.
         if (client == null || !client.Connected)
+        {
+            client?.Close();
             return;
+        }
         Close();
     }
 
@@ -120,13 +123,14 @@ public class GameSessionClient : MonoBehaviour
     {
         try
         {
+            // Finishes the connection first; a failed connect throws here.
+            client.EndConnect(ar);
             Debug.Log("Socket connected to " + client.RemoteEndPoint);
             // Starts the read loop. Receive returns without reading if the socket is not
             // connected.
-            Receive();
+            Receive(new ReceiveState());
             connectError = false;
             callOnConnect = true;
-            client.EndConnect(ar);
         }
         catch (Exception e)
         {
@@ -149,16 +153,13 @@ public class GameSessionClient : MonoBehaviour
         }
     }
 
-    private void Receive()
+    private void Receive(ReceiveState rs)
     {
         try
         {
             if (client == null || !client.Connected)
                 return;
 
-            ReceiveState rs = new ReceiveState();
-
-            
             client.BeginReceive(buffer, 0, BufferSize, 0, ReceiveCallback, rs);
         }
         catch (Exception e)
@@ -198,6 +199,10 @@ public class GameSessionClient : MonoBehaviour
             }
             else
             {
+                // Decodes up to the last terminator; the start of a message after it stays in rs
+                // for the next read.
+                contentString = contentString.Substring(0, contentString.LastIndexOf("<EOF>") + "<EOF>".Length);
+                rs.response.Remove(0, contentString.Length);
                 // Update reads the queue under the same lock on the main thread.
                 lock (messageQueue)
                     decodeMessage(contentString);
@@ -217,7 +222,8 @@ public class GameSessionClient : MonoBehaviour
                  string[] messages = System.Text.RegularExpressions.Regex.Split(contentString, pattern);
                  foreach(var m in messages){
                     try {
-                        decodeMessage(m);
+                        lock (messageQueue)
+                            decodeMessage(m);
                     } catch (Exception a){
                         Debug.Log("Failed to read the split split split message. Message: " + m);
                     }
@@ -226,8 +232,9 @@ public class GameSessionClient : MonoBehaviour
             }
         }
 
-        // Starts the next read with a fresh ReceiveState after a complete message or a failure.
-        Receive();
+        // Starts the next read with the same ReceiveState, which keeps an unfinished message, after
+        // a complete message or a failure.
+        Receive((ReceiveState)ar.AsyncState);
     }
 
     /// <summary>
@@ -265,110 +272,119 @@ public class GameSessionClient : MonoBehaviour
 
             
 
-            switch (genericGameRecieve.type)
+            // A message whose fields do not fit its type is logged and skipped, so the rest of
+            // the batch is still queued, each message once.
+            try
             {
-                case "train":
-                    {
-                        var trainDispatchMessage = JsonUtility.FromJson<TrainDispatchMessage>(message);
-                        messageQueue.Enqueue(trainDispatchMessage);
-                        break;
-                    }
-                case "trainInit":
+                switch (genericGameRecieve.type)
                 {
-                      var initTrain = JsonUtility.FromJson<TrainInitMessage>(message);
-                      messageQueue.Enqueue(initTrain);
-                      Debug.Log("Init recieived: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
-                      break;
-                }
-                case "trainPullInto":
-                {
-                      var initTrain = JsonUtility.FromJson<TrainArriveMessage>(message);
-                      messageQueue.Enqueue(initTrain);
-                      Debug.Log("Pull in recieived: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
-                      break;
-                }
-                case "trainPullOutOf":
-                {
-                      var initTrain = JsonUtility.FromJson<TrainDepartMessage>(message);
-                      messageQueue.Enqueue(initTrain);
-                      Debug.Log("Pull Out recieved: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
-                      break;
-                }
-
-                case "spawn_agent":
+                    case "train":
+                        {
+                            var trainDispatchMessage = JsonUtility.FromJson<TrainDispatchMessage>(message);
+                            messageQueue.Enqueue(trainDispatchMessage);
+                            break;
+                        }
+                    case "trainInit":
                     {
-                        var message1 = JsonUtility.FromJson<CreateAgentMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
+                          var initTrain = JsonUtility.FromJson<TrainInitMessage>(message);
+                          messageQueue.Enqueue(initTrain);
+                          Debug.Log("Init recieived: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
+                          break;
                     }
-                case "spawn_train_agent":
+                    case "trainPullInto":
                     {
-                        var message1 = JsonUtility.FromJson<CreateTrainAgentMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
+                          var initTrain = JsonUtility.FromJson<TrainArriveMessage>(message);
+                          messageQueue.Enqueue(initTrain);
+                          Debug.Log("Pull in recieived: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
+                          break;
                     }
-                case "start_game":
+                    case "trainPullOutOf":
                     {
-                        var message1 = JsonUtility.FromJson<StartGameMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                    }
-                case "player_move":
-                    {
-                        var message1 = JsonUtility.FromJson<PlayerMoveMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                    }
-                case "player_bomb":
-                {
-                        var message1 = JsonUtility.FromJson<PlayerBombingMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                }
-                case "game_data":
-                    {
-                        var message1 = JsonUtility.FromJson<GameDataMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                    }
-                 case "players_waiting":
-                    {
-                        var message1 = JsonUtility.FromJson<PlayerDataResponse>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                    }
-                case "turn_state":
-                    {
-                        var message1 = JsonUtility.FromJson<TurnStateMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                    }
-                case "ticket_booth_send":
-                    {
-                        var message1 = JsonUtility.FromJson<TicketBoothSend>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                    }
-                case "ticket_booth_next_customer":
-                    {
-                        var message1 = JsonUtility.FromJson<TicketBoothGoTo>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                    }
-                case "game_over":
-                    {
-                        var message1 = JsonUtility.FromJson<GameOverMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
-                    }
-                case "login_result":
-                    {
-                        var message1 = JsonUtility.FromJson<LoginResMessage>(message);
-                        messageQueue.Enqueue(message1);
-                        break;
+                          var initTrain = JsonUtility.FromJson<TrainDepartMessage>(message);
+                          messageQueue.Enqueue(initTrain);
+                          Debug.Log("Pull Out recieved: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
+                          break;
                     }
 
+                    case "spawn_agent":
+                        {
+                            var message1 = JsonUtility.FromJson<CreateAgentMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "spawn_train_agent":
+                        {
+                            var message1 = JsonUtility.FromJson<CreateTrainAgentMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "start_game":
+                        {
+                            var message1 = JsonUtility.FromJson<StartGameMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "player_move":
+                        {
+                            var message1 = JsonUtility.FromJson<PlayerMoveMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "player_bomb":
+                    {
+                            var message1 = JsonUtility.FromJson<PlayerBombingMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                    }
+                    case "game_data":
+                        {
+                            var message1 = JsonUtility.FromJson<GameDataMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                     case "players_waiting":
+                        {
+                            var message1 = JsonUtility.FromJson<PlayerDataResponse>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "turn_state":
+                        {
+                            var message1 = JsonUtility.FromJson<TurnStateMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "ticket_booth_send":
+                        {
+                            var message1 = JsonUtility.FromJson<TicketBoothSend>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "ticket_booth_next_customer":
+                        {
+                            var message1 = JsonUtility.FromJson<TicketBoothGoTo>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "game_over":
+                        {
+                            var message1 = JsonUtility.FromJson<GameOverMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
+                    case "login_result":
+                        {
+                            var message1 = JsonUtility.FromJson<LoginResMessage>(message);
+                            messageQueue.Enqueue(message1);
+                            break;
+                        }
 
+
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.Log("Failed to read message: " + message);
             }
         }
     }

@@ -41,6 +41,8 @@ public class Lobby : MonoBehaviour {
     {
         if (error)
         {
+            // The failed client goes, so the next click connects again instead of cancelling.
+            Destroy(sessionObj);
             connectButton.GetComponentInChildren<Text>().text = "Connect";
             statusText.text = "Error connecting to server. Please try again.";
             return;
@@ -75,5 +77,12 @@ public class Lobby : MonoBehaviour {
             statusText.text = "Starting game with " + enemy + "...";
             SceneManager.LoadScene("Train Station");
         }
+    }
+
+    // The session client outlives this scene, so the handler leaves it with the scene.
+    void OnDestroy()
+    {
+        if (sessionClient != null)
+            sessionClient.OnMessage -= OnNetworkMessage;
     }
 }

@@ -51,6 +51,8 @@ public class LoginPage : MonoBehaviour {
     {
         if (error)
         {
+            // The failed client goes; the next click makes a new one.
+            Destroy(sessionObj);
             connectButton.GetComponentInChildren<Text>().text = "Connect";
             statusText.text = "Error connecting to server. Please try again.";
             return;
@@ -122,6 +124,13 @@ public class LoginPage : MonoBehaviour {
             sb.Append(theByte.ToString("x2"));
         }
         return sb.ToString();
+    }
+
+    // The session client outlives this scene, so the handler leaves it with the scene.
+    void OnDestroy()
+    {
+        if (sessionClient != null)
+            sessionClient.OnMessage -= OnNetworkMessage;
     }
 
 }

@@ -75,6 +75,8 @@ public class MainMenu : MonoBehaviour
     /// </summary>
     public void onClickDebug(){
       playingWithAI = true;
+      // Start has subscribed already, unless it failed; the handler is attached once.
+      sessionClient.OnMessage -= OnNetworkMessage;
       sessionClient.OnMessage += OnNetworkMessage;
       var message = new LoginMessage(sessionClient.PlayerName);
       message.isDebug = true;
@@ -116,5 +118,11 @@ public class MainMenu : MonoBehaviour
       welcomeText.text = $"Starting game with {otherPlayerName}...";
       SceneManager.LoadScene("Train Station");
      }
+    }
+
+    // The session client outlives this scene, so the handler leaves it with the scene.
+    void OnDestroy(){
+      if (sessionClient != null)
+        sessionClient.OnMessage -= OnNetworkMessage;
     }
 }

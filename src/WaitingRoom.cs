@@ -108,4 +108,10 @@ public class WaitingRoom : MonoBehaviour
      }
     }
 
+    // The session client outlives this scene, so the handler leaves it with the scene.
+    void OnDestroy(){
+      if (sessionClient != null)
+        sessionClient.OnMessage -= OnNetworkMessage;
+    }
+
 }

@@ -59,8 +59,13 @@ public class SessionClientTests : System.IDisposable
         Thread.Sleep(100);
         Write(Turn.Substring(20) + "\r\n<E");
         Thread.Sleep(100);
-        Write("OF>");
-        Frames(() => received.Count == 1);
+        // The next batch starts in the read that ends this one.
+        Write("OF>" + Bomb.Substring(0, 10));
+        Thread.Sleep(100);
+        Write(Bomb.Substring(10) + "\r\n<EOF>");
+        Frames(() => received.Count >= 2);
+        Engine.Step(0.02f);
+        Assert.Equal(new[] { typeof(TurnStateMessage), typeof(PlayerBombingMessage) }, received.Select(m => m.GetType()));
         Assert.Equal(3, ((TurnStateMessage)received[0]).turn);
     }
 
@@ -87,7 +92,8 @@ public class SessionClientTests : System.IDisposable
     [Fact]
     public void BadMessageAmongGoodOnes()
     {
-        Write(Turn + "\r\nnot a message\r\n" + Bomb + "\r\n<EOF>");
+        // Neither JSON nor a known message's fields: "turn" is not a number.
+        Write(Turn + "\r\nnot a message\r\n{\"type\":\"turn_state\",\"turn\":\"x\"}\r\n" + Bomb + "\r\n<EOF>");
         Frames(() => received.Count >= 2);
         Engine.Step(0.02f);
         Assert.Equal(new[] { typeof(TurnStateMessage), typeof(PlayerBombingMessage) }, received.Select(m => m.GetType()));
