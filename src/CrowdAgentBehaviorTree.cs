@@ -37,8 +37,10 @@ public class CrowdAgentBehaviorTree : MonoBehaviour {
 		return new Sequence( crowdAgent.GetComponent<BehaviorMecanim>().Node_GoTo (position), new LeafWait(1000));
 	}
 
-    // Remove the agent from the map once it has reached its destination
+    // Remove the agent from the map once it has reached its destination; its tree stops ticking
     protected RunStatus ExitMap() {
+        BehaviorManager.Instance.Deregister(behaviorAgent);
+        Destroy(nearestExit);
         Destroy(crowdAgent);
         Destroy(this);
         return RunStatus.Success;

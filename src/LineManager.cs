@@ -99,7 +99,9 @@ public class LineManager : MonoBehaviour {
 	public void advanceLineCustomerIndexes()
 	{
 		currentLineHeadPosition ++;
-		currentLineTailPosition --;
+		// An empty line keeps its tail at -1, so the next arrival still lands in slot 0.
+		if (currentLineTailPosition > -1)
+			currentLineTailPosition --;
 		nextOpenPosition --;
 		currenLineLength --;
 		crowdAgentsAtLinePositions [0] = null;
@@ -131,6 +133,13 @@ public class LineManager : MonoBehaviour {
 		if (other.gameObject.CompareTag("crowdagent")) 
 		{
 			CrowdAgentNonBT crowdAgent = other.GetComponent<CrowdAgentNonBT>();
+			// A full line, all 32 slots taken, takes no one more: the agent, not to be served, is
+			// not bound for the line any longer and leaves the map on arrival.
+			if (currentLineTailPosition == crowdAgentsAtLinePositions.Length - 1)
+			{
+				crowdAgent.goingToLine = false;
+				return;
+			}
 			// crowdAgents holds every agent still in line. sendToBooth removes them as they leave
 			// for a booth.
 			crowdAgents.Add (other.GetComponent<CrowdAgentNonBT>());

@@ -69,6 +69,10 @@ public class NodeCounter : MonoBehaviour {
 
             agents[agents.Count-1].GetComponent<CrowdAgentNonBT>().currentLocation = this;
         }
+        // An agent listed here that has left an overlapping node is placed here again.
+        if (other.gameObject.tag == "crowdagent" && other.GetComponent<CrowdAgentNonBT>().currentLocation == null) {
+            other.GetComponent<CrowdAgentNonBT>().currentLocation = this;
+        }
 
         // The player branch repeats every step, logging each time.
         if (other.gameObject.tag == "Player") {

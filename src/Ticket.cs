@@ -33,7 +33,8 @@ public class Ticket : MonoBehaviour {
 
     void OnTriggerExit(Collider other)
     {
-        if (other.CompareTag("crowdagent"))
+        // Only the agent standing here frees the place; another passing through leaves it taken.
+        if (other.CompareTag("crowdagent") && other.GetComponent<CrowdAgentNonBT>() == guy)
         {
             guy = null;
             taken = false;

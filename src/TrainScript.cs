@@ -59,8 +59,9 @@ public class TrainScript : MonoBehaviour {
         // replaces the first.
         sessionMessenger.setMessage(myMessage);
         // The send runs on a thread-pool timer thread, not the main thread; a period of -1 makes
-        // it fire once.
-        messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
+        // it fire once. The timer is its own state object, so sendMessage disposes it.
+        messageTimer = new Timer(sessionMessenger.sendMessage);
+        messageTimer.Change(Random.Range(400, 100), -1);
     }
 
     public void trainIsInitialized(int trainNumber)
@@ -69,7 +70,8 @@ public class TrainScript : MonoBehaviour {
         currentTrainState = TrainState.INIT;        
         TrainMessage myMessage = new TrainMessage(sessionClient.PlayerID, "INIT", trainNumber);        
         sessionMessenger.setMessage(myMessage);
-        messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
+        messageTimer = new Timer(sessionMessenger.sendMessage);
+        messageTimer.Change(Random.Range(400, 100), -1);
     }    
 
     public void atEndOfLine(int trainNumber)
@@ -78,7 +80,8 @@ public class TrainScript : MonoBehaviour {
         currentTrainState = TrainState.END_OF_LINE;        
         TrainMessage myMessage = new TrainMessage(sessionClient.PlayerID, "END_OF_LINE", trainNumber);        
         sessionMessenger.setMessage(myMessage);
-        messageTimer = new Timer(sessionMessenger.sendMessage, null, Random.Range(400, 100), -1);
+        messageTimer = new Timer(sessionMessenger.sendMessage);
+        messageTimer.Change(Random.Range(400, 100), -1);
     }
 
     /// <summary>

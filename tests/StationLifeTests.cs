@@ -167,4 +167,24 @@ public class LineManagerTests : IDisposable
         Assert.Equal(8, line.lineHead.customerShouldHaveThisId);
         Assert.Equal(30, line.nextOpenPosition);
     }
+
+    [Fact]
+    public void AnEmptyLineAdvancesInPlaceAndAFullOneTakesNoOneMore()
+    {
+        line.advanceLine(0);
+        CrowdAgentNonBT first = Arrive(1);
+        Assert.Equal(32, first.assignedLinePosition);
+        Assert.Same(first, line.crowdAgentsAtLinePositions[0]);
+        Assert.Equal(1, line.lineHead.customerShouldHaveThisId);
+
+        for (int i = 2; i <= 32; i++) Arrive(i);
+        CrowdAgentNonBT extra = Arrive(33);
+        Assert.False(extra.inLineForTicket);
+        Assert.DoesNotContain(extra, line.crowdAgents);
+        Assert.Equal(0, line.nextOpenPosition);
+        line.advanceLine(0);
+        CrowdAgentNonBT late = Arrive(34);
+        Assert.Equal(1, late.assignedLinePosition);
+        Assert.Same(late, line.crowdAgentsAtLinePositions[31]);
+    }
 }

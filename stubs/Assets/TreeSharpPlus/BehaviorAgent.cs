@@ -44,6 +44,8 @@ public class BehaviorManager : MonoBehaviour
 
     public void Register(IBehaviorUpdate agent) => agents.Add(agent);
 
+    public void Deregister(IBehaviorUpdate agent) => agents.Remove(agent);
+
     /// <summary>An agent whose tree throws is logged and dropped, so a removed character stops ticking.</summary>
     void Update()
     {
