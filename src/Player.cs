@@ -170,7 +170,7 @@ public class Player : MonoBehaviour {
   /// position.
   /// </summary>
   private void handleMoonwalkBug() {
-    this.gameObject.transform.Translate(this.gameObject.transform.forward * (-2) * Time.deltaTime);
+    this.gameObject.transform.Translate(this.gameObject.transform.forward * (-2) * Time.deltaTime, Space.World);
     this.timeSpentHandlingMoonwalkBug += Time.deltaTime;
 
     if (this.timeSpentHandlingMoonwalkBug >= 2.0f) {

@@ -38,8 +38,8 @@ public class PlayerScriptNoMouse : MonoBehaviour
 
     private GameSessionClient sessionClient;
     private System.Diagnostics.Stopwatch timer;
-    // Made once, when a winner is known, and kept so that it is not collected before it fires.
-    private Timer endTimer;
+    // Made once, when a winner is known; it marks the end of the game as begun.
+    private GameEnder gameEnder;
 
 
     // Use this for initialization
@@ -88,8 +88,8 @@ public class PlayerScriptNoMouse : MonoBehaviour
 
         }
 
-        // The end of the game runs once; the kept timer marks it as done.
-        if (TurnState.winner != null && endTimer == null)
+        // The end of the game runs once; the game ender marks it as done.
+        if (TurnState.winner != null && gameEnder == null)
         {
             // Hide UI
             b[0].gameObject.transform.parent.gameObject.SetActive(false);
@@ -124,16 +124,15 @@ public class PlayerScriptNoMouse : MonoBehaviour
                 }
             }
 
-// One-shot timer, since a period of Timeout.Infinite means no repeat. It fires terminateGame once
-// after 2000 ms on a thread-pool thread.
-AutoResetEvent autoEvent = new AutoResetEvent(false);
-GameEnder gameEnder = new GameEnder(sessionClient);
-
-// Create a timer that waits 2000 ms, then ends the game once.
-endTimer = 
-    new Timer(gameEnder.terminateGame, 
-               autoEvent, 2000, Timeout.Infinite);
+// endGame runs terminateGame once after 2 seconds, on the main thread, as its engine calls need.
+gameEnder = new GameEnder(sessionClient);
+Invoke("endGame", 2f);
         }
+    }
+
+    private void endGame()
+    {
+        gameEnder.terminateGame(null);
     }
 
     /** These methods interpret the game type and handle the relevant control logic. **/
@@ -160,7 +159,8 @@ endTimer =
     // Commands the AI Attacker.
     private void AIAttackerActionsDebugMode(int newNodeIndex)
     {
-        int AITagetNodeIndex = player.Enemy.currentLoc.GetComponent<NodeCounter>().index;
+        // In debug mode the local player is the AI attacker.
+        int AITagetNodeIndex = player.currentLoc.GetComponent<NodeCounter>().index;
 
         if (!player.bombing)
         {
@@ -239,8 +239,8 @@ endTimer =
     private void AIDefaultActions(int newNodeIndex)
     {
         Debug.Log("AI trying to do stuff" + player.Enemy.name);
-        // false picks the defender's node set for the AI move.
-        aiTargetNode = Assets.Scripts.Player.Position.NodeForIndex(false, newNodeIndex);
+        // The AI's side picks the node's attacker or defender child for the AI move.
+        aiTargetNode = Assets.Scripts.Player.Position.NodeForIndex(player.Enemy.Attacker, newNodeIndex);
         Vector3 targetVector = Assets.Scripts.Player.Position.RandomPointOnNode(player.Enemy.agent, aiTargetNode);
         sessionClient.Send(Assets.Scripts.Network.Messages.ActionMessage.sendAiActionMessage(sessionClient.EnemyID, "MOVE", newNodeIndex, targetVector));
         delay();
@@ -277,8 +277,9 @@ endTimer =
             }
         }
 
-        AIBehavior.AILocIndex = nodeIndex;
-        AIBehavior.Nodes = Nodes;
+        // In debug mode the AI plays the local side; else it plays the enemy, from its own node.
+        AIBehavior.AILocIndex = debugMode ? nodeIndex : aiNodeIndex;
+        AIBehavior.Nodes = debugMode ? Nodes : AIDefenderNodes;
         int newNodeIndex = -1;
 
         if (debugMode) //we're in debug mode
@@ -473,8 +474,8 @@ endTimer =
 
     private void createBomb(bool visible, int locationIndex) //true = visible false = invisible
     {
-        //Use the bomb prefab and place it at the current node, hiding it when requested
-        GameObject bomb = Instantiate(bombPrefab, Nodes[nodeIndex].transform.position, Quaternion.identity) as GameObject;
+        //Use the bomb prefab and place it at the bomber's node, hiding it when requested
+        GameObject bomb = Instantiate(bombPrefab, Nodes[locationIndex].transform.position, Quaternion.identity) as GameObject;
         bomb.GetComponent<BombScript>().eventMan = GameObject.Find("EventManager");
         bomb.GetComponent<BombScript>().crowdSpawn = GameObject.Find("CrowdSpawner");
         if (!visible)
@@ -544,7 +545,7 @@ endTimer =
             UpdateSelection();
 
             int a = Nodes[nodeIndex].GetComponent<NodeScript>().adjacentNodes.Count - 1;
-            if (isSelectedOnANode)
+            if (selected < currNodeAdjSize)
             {
                 for (; a >= 0; a--)
                 {
@@ -580,7 +581,7 @@ endTimer =
             UpdateSelection();
             // just get the node we're presently on
             int a = Nodes[nodeIndex].GetComponent<NodeScript>().adjacentNodes.Count - 1;
-            if (isSelectedOnANode)
+            if (selected < currNodeAdjSize)
             {
                 for (; a >= 0; a--)
                 {
@@ -826,7 +827,7 @@ endTimer =
     }
 }
 
-class GameEnder : MonoBehaviour
+class GameEnder
 {
     GameSessionClient sessionClient;
 
@@ -839,11 +840,11 @@ class GameEnder : MonoBehaviour
         sessionClient.Close();
         // The client component is destroyed, then its GameObject as well if it still exists, so
         // the next scene starts without the old session.
-        Destroy(sessionClient);
+        Object.Destroy(sessionClient);
         GameObject sessionObject = GameObject.Find("GameSessionClient");
         if (sessionObject != null)
         {
-            Destroy(sessionObject);
+            Object.Destroy(sessionObject);
         }
         // Turn state is static, so it is reset before the scene reload to avoid carrying the
         // winner into the next game.

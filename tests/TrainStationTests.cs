@@ -194,6 +194,13 @@ public class TrainStationTests
         Assert.Equal("Stay", captions.Last(c => c != ""));
         Assert.NotNull(GameObject.Find("Defender"));
         Assert.Null(GameObject.Find("Attacker"));
+
+        // The AI attacker plans from its own node, not the local player's, and walks to the
+        // attacker's side of its target.
+        Assert.True(s.Host.RunUntil(() => Other.moved));
+        Assert.NotEqual(Choices.nodeIndex, AIBehavior.AILocIndex);
+        Assert.Same(Choices.AIDefenderNodes, AIBehavior.Nodes);
+        Assert.StartsWith("Atk ", Choices.aiTargetNode.name);
     }
 
     [Fact]
