@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Threading;
 using UnityEngine.UI;
 
 public class PlayerScriptNoMouse : MonoBehaviour
