@@ -63,7 +63,7 @@ public class AIBehavior : NetworkBehaviour {
             probDensity = new float[sortedNodes.Count];
             for (int i = 0; i < sortedNodes.Count; i++)
             {
-                probDensity[i] = 1f / (float)sortedNodes.Count;
+                probDensity[i] = 1f / sortedNodes.Count;
             }
         }
         else
@@ -183,7 +183,7 @@ public class AIBehavior : NetworkBehaviour {
             for (int j = 0; j < i; j++)
             {
                 phi = phi + 
-                    ((float)(nodesList[j].GetComponent<NodeCounter>().totalnum - nodesList[i].GetComponent<NodeCounter>().totalnum) 
+                    ((nodesList[j].GetComponent<NodeCounter>().totalnum - nodesList[i].GetComponent<NodeCounter>().totalnum) 
                     / (nodesList[j].GetComponent<NodeCounter>().probability * nodesList[j].GetComponent<NodeCounter>().totalnum));
             }
             // Hashtable.Add throws if the same node appears twice in the list.
@@ -226,7 +226,7 @@ public class AIBehavior : NetworkBehaviour {
             for (int i = 0; i <= k; i++)
             {
                 c2 = c2 + 1 / (sortedNodes[i].GetComponent<NodeCounter>().probability * sortedNodes[i].GetComponent<NodeCounter>().totalnum);
-                c3 = c3 + ((float)(sortedNodes[i].GetComponent<NodeCounter>().totalnum - sortedNodes[j].GetComponent<NodeCounter>().totalnum) /
+                c3 = c3 + ((sortedNodes[i].GetComponent<NodeCounter>().totalnum - sortedNodes[j].GetComponent<NodeCounter>().totalnum) /
                     (sortedNodes[i].GetComponent<NodeCounter>().probability * sortedNodes[i].GetComponent<NodeCounter>().totalnum));
             }
             c3 = 1 - c3;

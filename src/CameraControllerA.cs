@@ -30,13 +30,13 @@ public class CameraControllerA : MonoBehaviour
 				z--;
 			}
 
-			transform.Translate (Vector3.right * x * 1e-01f);
-			transform.Translate (Vector3.forward * z * 1e-01f);
+			transform.Translate (Vector3.right * x * 0.1f);
+			transform.Translate (Vector3.forward * z * 0.1f);
 			if (Input.GetKey (KeyCode.LeftShift)) {
-				transform.Translate (Vector3.up * 1e-01f);
+				transform.Translate (Vector3.up * 0.1f);
 			}
 			if (Input.GetKey (KeyCode.LeftControl)) {
-				transform.Translate (-(Vector3.up) * 1e-01f);
+				transform.Translate (-(Vector3.up) * 0.1f);
 			}
 
 

@@ -21,7 +21,7 @@ public class LocalGameInfo : MonoBehaviour
     /// Spawns the camera prefab at the origin with no rotation and returns it to the caller.
     /// </summary>
     public GameObject CreateMainCam() {
-    	GameObject mainCam = Instantiate(camPrefab, new Vector3(0,0,0),Quaternion.identity) as GameObject;
+    	GameObject mainCam = Instantiate(camPrefab, Vector3.zero,Quaternion.identity);
 
 			return mainCam;
     }

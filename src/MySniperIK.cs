@@ -26,12 +26,12 @@ public class MySniperIK : MonoBehaviour
             // it.
             if(Vector3.Distance(lookObj.transform.position,transform.position) < 2.0f) {
                 if(IKanim < 1) {
-                    IKanim += 1e-03f;
+                    IKanim += 0.001f;
                 }
             }
             else {
                 if(IKanim > 0) {
-                    IKanim -= 1e-03f;
+                    IKanim -= 0.001f;
                 }
             }
             // Looking

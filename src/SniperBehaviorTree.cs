@@ -44,7 +44,7 @@ public class SniperBehaviorTree : MonoBehaviour {
 		shootLine = new GameObject();
 		shootLine.AddComponent<LineRenderer>();
 		lr = shootLine.GetComponent<LineRenderer>();
-		Color c = new Color(0, 0, 0);
+		Color c = Color.black;
 		lr.SetWidth(0.1f, 0.1f);
 		lr.SetColors(c, c);
 		shootLine.SetActive(false);
