@@ -25,8 +25,7 @@ public class CrowdLineSpawner : NetworkBehaviour {
 	
 	void CreateBoy()
 	{
-		Transform temp=gameObject.transform;
-		GameObject boy=Instantiate(crowdPrefab,temp.position,Quaternion.identity);
+		GameObject boy=Instantiate(crowdPrefab,transform.position,Quaternion.identity);
 		boy.GetComponent<CrowdAgentNonBT>().goingToLine=true;
 		boy.GetComponent<CrowdAgentNonBT>().goal=lineStart;
 

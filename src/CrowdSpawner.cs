@@ -41,8 +41,7 @@ public class CrowdSpawner : MonoBehaviour
 
     internal void SpawnAgent(CreateAgentMessage message) {
         // spawnLoc and cAgent index straight into the arrays. An out-of-range value throws.
-        Transform temp = wanderPoints[message.spawnLoc].transform;
-        GameObject boy = Instantiate(crowdPrefabs[message.cAgent], temp.position, Quaternion.identity);
+        GameObject boy = Instantiate(crowdPrefabs[message.cAgent], wanderPoints[message.spawnLoc].transform.position, Quaternion.identity);
         CrowdAgentNonBT agentController = boy.GetComponent<CrowdAgentNonBT>();
         agentController.identity = message.identity;
         // Goal codes: -1 means the train, -2 the ticket line, and any other value is a

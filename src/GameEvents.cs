@@ -193,12 +193,12 @@ public class GameEvents : MonoBehaviour {
 
     case CreateAgentMessage createMessage:
       // Create agent.
-      this.crowdSpawner.GetComponent<CrowdSpawner>().SpawnAgent(message as CreateAgentMessage);
+      this.crowdSpawner.GetComponent<CrowdSpawner>().SpawnAgent(createMessage);
       break;
 
     case CreateTrainAgentMessage createTrainMessage:
       // Create agent.
-      this.crowdSpawner.GetComponent<CrowdSpawner>().SpawnTrainAgent(message as CreateTrainAgentMessage);
+      this.crowdSpawner.GetComponent<CrowdSpawner>().SpawnTrainAgent(createTrainMessage);
       break;
 
     case PlayerMoveMessage moveMessage:
@@ -256,14 +256,12 @@ public class GameEvents : MonoBehaviour {
       break;
 
     case TicketBoothGoTo advanceLineMsg:
-      LineManager hitter1 = GameObject.Find("LineManager").GetComponent<LineManager>();
-      hitter1.advanceLine(advanceLineMsg.booth_number);
+      GameObject.Find("LineManager").GetComponent<LineManager>().advanceLine(advanceLineMsg.booth_number);
 
       break;
 
     case TicketBoothSend send:
-      LineManager hitter = GameObject.Find("LineManager").GetComponent<LineManager>();
-      hitter.sendCustomerToTrain(send.booth_number,send.customer_platform_destination);
+      GameObject.Find("LineManager").GetComponent<LineManager>().sendCustomerToTrain(send.booth_number,send.customer_platform_destination);
       break;
     }
   }
@@ -315,16 +313,16 @@ public class GameEvents : MonoBehaviour {
 
   public void peopleDrop(){ //When attackers bomb, people die
 
-    NodeCounter hitter = null;
+    NodeCounter bombedNode = null;
     if(player1.Attacker){
-      hitter = player1.currentLoc.GetComponent<NodeCounter>();
+      bombedNode = player1.currentLoc.GetComponent<NodeCounter>();
 
     }else{
-      hitter = player2.currentLoc.GetComponent<NodeCounter>();
+      bombedNode = player2.currentLoc.GetComponent<NodeCounter>();
     }
 
     // Agents tagged Player are skipped so only crowd members become ragdolls.
-    var toDestroy = hitter.agents;
+    var toDestroy = bombedNode.agents;
     foreach(GameObject s in toDestroy)
     {
       if(!s.tag.Equals("Player")) {

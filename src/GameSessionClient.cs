@@ -160,7 +160,7 @@ public class GameSessionClient : MonoBehaviour
             if (client == null || !client.Connected)
                 return;
 
-            client.BeginReceive(buffer, 0, BufferSize, 0, ReceiveCallback, rs);
+            client.BeginReceive(buffer, 0, BufferSize, SocketFlags.None, ReceiveCallback, rs);
         }
         catch (Exception e)
         {
@@ -194,7 +194,7 @@ public class GameSessionClient : MonoBehaviour
             if (contentString.IndexOf("<EOF>") == -1)
             {
                 // Get the rest of the data.
-                client.BeginReceive(buffer, 0, BufferSize, 0, ReceiveCallback, rs);
+                client.BeginReceive(buffer, 0, BufferSize, SocketFlags.None, ReceiveCallback, rs);
                 return;
             }
             else
@@ -280,102 +280,86 @@ public class GameSessionClient : MonoBehaviour
                 {
                     case "train":
                         {
-                            var trainDispatchMessage = JsonUtility.FromJson<TrainDispatchMessage>(message);
-                            messageQueue.Enqueue(trainDispatchMessage);
+                            messageQueue.Enqueue(JsonUtility.FromJson<TrainDispatchMessage>(message));
                             break;
                         }
                     case "trainInit":
                     {
-                          var initTrain = JsonUtility.FromJson<TrainInitMessage>(message);
-                          messageQueue.Enqueue(initTrain);
+                          messageQueue.Enqueue(JsonUtility.FromJson<TrainInitMessage>(message));
                           Debug.Log("Init recieived: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
                           break;
                     }
                     case "trainPullInto":
                     {
-                          var initTrain = JsonUtility.FromJson<TrainArriveMessage>(message);
-                          messageQueue.Enqueue(initTrain);
+                          messageQueue.Enqueue(JsonUtility.FromJson<TrainArriveMessage>(message));
                           Debug.Log("Pull in recieived: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
                           break;
                     }
                     case "trainPullOutOf":
                     {
-                          var initTrain = JsonUtility.FromJson<TrainDepartMessage>(message);
-                          messageQueue.Enqueue(initTrain);
+                          messageQueue.Enqueue(JsonUtility.FromJson<TrainDepartMessage>(message));
                           Debug.Log("Pull Out recieved: " + JsonUtility.FromJson<TrainInitMessage>(message).train);
                           break;
                     }
 
                     case "spawn_agent":
                         {
-                            var message1 = JsonUtility.FromJson<CreateAgentMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<CreateAgentMessage>(message));
                             break;
                         }
                     case "spawn_train_agent":
                         {
-                            var message1 = JsonUtility.FromJson<CreateTrainAgentMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<CreateTrainAgentMessage>(message));
                             break;
                         }
                     case "start_game":
                         {
-                            var message1 = JsonUtility.FromJson<StartGameMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<StartGameMessage>(message));
                             break;
                         }
                     case "player_move":
                         {
-                            var message1 = JsonUtility.FromJson<PlayerMoveMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<PlayerMoveMessage>(message));
                             break;
                         }
                     case "player_bomb":
                     {
-                            var message1 = JsonUtility.FromJson<PlayerBombingMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<PlayerBombingMessage>(message));
                             break;
                     }
                     case "game_data":
                         {
-                            var message1 = JsonUtility.FromJson<GameDataMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<GameDataMessage>(message));
                             break;
                         }
                      case "players_waiting":
                         {
-                            var message1 = JsonUtility.FromJson<PlayerDataResponse>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<PlayerDataResponse>(message));
                             break;
                         }
                     case "turn_state":
                         {
-                            var message1 = JsonUtility.FromJson<TurnStateMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<TurnStateMessage>(message));
                             break;
                         }
                     case "ticket_booth_send":
                         {
-                            var message1 = JsonUtility.FromJson<TicketBoothSend>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<TicketBoothSend>(message));
                             break;
                         }
                     case "ticket_booth_next_customer":
                         {
-                            var message1 = JsonUtility.FromJson<TicketBoothGoTo>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<TicketBoothGoTo>(message));
                             break;
                         }
                     case "game_over":
                         {
-                            var message1 = JsonUtility.FromJson<GameOverMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<GameOverMessage>(message));
                             break;
                         }
                     case "login_result":
                         {
-                            var message1 = JsonUtility.FromJson<LoginResMessage>(message);
-                            messageQueue.Enqueue(message1);
+                            messageQueue.Enqueue(JsonUtility.FromJson<LoginResMessage>(message));
                             break;
                         }
 
@@ -406,7 +390,7 @@ public class GameSessionClient : MonoBehaviour
 
         // ASCII encoding turns any non-ASCII character, for example in a name, into '?'.
         byte[] byteData = Encoding.ASCII.GetBytes(data);
-        client.BeginSend(byteData, 0, byteData.Length, 0, SendCallback, this);
+        client.BeginSend(byteData, 0, byteData.Length, SocketFlags.None, SendCallback, this);
     }
 
     private void SendCallback(IAsyncResult ar)

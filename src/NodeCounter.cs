@@ -49,8 +49,8 @@ public class NodeCounter : MonoBehaviour {
                 sp.adjacentNodes.Clear();
                 if (thing.gameObject.tag.Equals(viewpoint)) {
                     foreach (GameObject obj in adj) {
-                        Transform[] morespaghetti = obj.GetComponentsInChildren<Transform>();
-                        foreach (Transform ts in morespaghetti) {
+                        Transform[] adjTransforms = obj.GetComponentsInChildren<Transform>();
+                        foreach (Transform ts in adjTransforms) {
                             if (ts.gameObject.tag.Equals(viewpoint)) {
                                 sp.adjacentNodes.Add(ts.gameObject);
                             }

@@ -159,20 +159,20 @@ Invoke("endGame", 2f);
     private void AIAttackerActionsDebugMode(int newNodeIndex)
     {
         // In debug mode the local player is the AI attacker.
-        int AITagetNodeIndex = player.currentLoc.GetComponent<NodeCounter>().index;
+        int attackerNodeIndex = player.currentLoc.GetComponent<NodeCounter>().index;
 
         if (!player.bombing)
         {
-            Debug.Log("ATTACKER CURRENT LOCATION IS " + AITagetNodeIndex + " going to " + newNodeIndex);
+            Debug.Log("ATTACKER CURRENT LOCATION IS " + attackerNodeIndex + " going to " + newNodeIndex);
             int targetPopulation = Nodes[newNodeIndex].transform.parent.GetComponent<NodeCounter>().totalnum;
             // The AI bombs only when its chosen next node is its current node and that location's
             // population is above zero.
-            if (AITagetNodeIndex == newNodeIndex && targetPopulation > 0)
+            if (attackerNodeIndex == newNodeIndex && targetPopulation > 0)
             {
                 Debug.Log("AI IS BOMBING NOW");
                 player.bombing = true;
                 // Visible here because in debug mode the bomb belongs to the local side.
-                createBomb(true, AITagetNodeIndex); //bomb should be there
+                createBomb(true, attackerNodeIndex); //bomb should be there
             }
         }
 
@@ -181,9 +181,9 @@ Invoke("endGame", 2f);
             player.moved = true;
             helpText2.text = "Setting up bomb now. " + TurnState.countdown + " more turns to success.";
 
-            sessionClient.Send(new Assets.Scripts.Network.Messages.ActionMessage(Player.MyPlayerId, "BOMB", AITagetNodeIndex));
+            sessionClient.Send(new Assets.Scripts.Network.Messages.ActionMessage(Player.MyPlayerId, "BOMB", attackerNodeIndex));
             delay();
-            sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerDepartureMessage(Assets.Scripts.Network.Messages.PlayerDepartureMessage.BuildPopulation(), AITagetNodeIndex, "BOMB"));
+            sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerDepartureMessage(Assets.Scripts.Network.Messages.PlayerDepartureMessage.BuildPopulation(), attackerNodeIndex, "BOMB"));
             delay();
             sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerArrivalMessage(Assets.Scripts.Network.Messages.PlayerArrivalMessage.BuildPopulation()));
         }
@@ -206,17 +206,17 @@ Invoke("endGame", 2f);
     // Commands the AI Attacker.
     private void AIAttackerActions(int newNodeIndex)
     {
-        int AITagetNodeIndex = player.Enemy.currentLoc.GetComponent<NodeCounter>().index;
+        int attackerNodeIndex = player.Enemy.currentLoc.GetComponent<NodeCounter>().index;
 
         if (!player.Enemy.bombing)
         {
             int targetPopulation = Nodes[newNodeIndex].transform.parent.GetComponent<NodeCounter>().totalnum;
-            Debug.Log("ATTACKER CURRENT LOCATION IS " + AITagetNodeIndex + " going to " + newNodeIndex);
-            if (AITagetNodeIndex == newNodeIndex && targetPopulation > 0)
+            Debug.Log("ATTACKER CURRENT LOCATION IS " + attackerNodeIndex + " going to " + newNodeIndex);
+            if (attackerNodeIndex == newNodeIndex && targetPopulation > 0)
             {
                 player.Enemy.bombing = true;
                 // Hidden from the human defender because the bomb belongs to the AI enemy.
-                createBomb(false, AITagetNodeIndex); //bomb should be there
+                createBomb(false, attackerNodeIndex); //bomb should be there
             }
         }
 
@@ -225,9 +225,9 @@ Invoke("endGame", 2f);
         {
             player.Enemy.moved = true;
             // Sent under the enemy's id so the session attributes the action to the AI side.
-            sessionClient.Send(Assets.Scripts.Network.Messages.ActionMessage.sendAiActionMessage(sessionClient.EnemyID, "BOMB", AITagetNodeIndex, player.Enemy.transform.position));
+            sessionClient.Send(Assets.Scripts.Network.Messages.ActionMessage.sendAiActionMessage(sessionClient.EnemyID, "BOMB", attackerNodeIndex, player.Enemy.transform.position));
             delay();
-            sessionClient.Send(Assets.Scripts.Network.Messages.PlayerDepartureMessage.sendAiDepartureMessage(Assets.Scripts.Network.Messages.PlayerDepartureMessage.BuildPopulation(), AITagetNodeIndex, "BOMB"));
+            sessionClient.Send(Assets.Scripts.Network.Messages.PlayerDepartureMessage.sendAiDepartureMessage(Assets.Scripts.Network.Messages.PlayerDepartureMessage.BuildPopulation(), attackerNodeIndex, "BOMB"));
             delay();
             sessionClient.Send(Assets.Scripts.Network.Messages.PlayerArrivalMessage.sendAiArrivalMessage(Assets.Scripts.Network.Messages.PlayerArrivalMessage.BuildPopulation()));
         }
@@ -364,16 +364,16 @@ Invoke("endGame", 2f);
         }
         else
         {
-            GameObject[] tempNodes2;
-            tempNodes2 = GameObject.FindGameObjectsWithTag("ViewpointAttacker");
-            AIDefenderNodes = new GameObject[tempNodes2.Length];
-            for (int i = 0; i < tempNodes2.Length; i++)
+            GameObject[] tempNodes;
+            tempNodes = GameObject.FindGameObjectsWithTag("ViewpointAttacker");
+            AIDefenderNodes = new GameObject[tempNodes.Length];
+            for (int i = 0; i < tempNodes.Length; i++)
             {
-                AIDefenderNodes[tempNodes2[i].GetComponent<NodeScript>().num] = tempNodes2[i];
-                if ((tempNodes2[i].transform.parent.gameObject == player.Enemy.currentLoc))
+                AIDefenderNodes[tempNodes[i].GetComponent<NodeScript>().num] = tempNodes[i];
+                if ((tempNodes[i].transform.parent.gameObject == player.Enemy.currentLoc))
                 {
-                    Debug.Log("nodeIndex: " + tempNodes2[i].GetComponent<NodeScript>().num);
-                    aiNodeIndex = tempNodes2[i].GetComponent<NodeScript>().num;
+                    Debug.Log("nodeIndex: " + tempNodes[i].GetComponent<NodeScript>().num);
+                    aiNodeIndex = tempNodes[i].GetComponent<NodeScript>().num;
                 }
             }
         }
@@ -474,7 +474,7 @@ Invoke("endGame", 2f);
     private void createBomb(bool visible, int locationIndex) //true = visible false = invisible
     {
         //Use the bomb prefab and place it at the bomber's node, hiding it when requested
-        GameObject bomb = Instantiate(bombPrefab, Nodes[locationIndex].transform.position, Quaternion.identity) as GameObject;
+        GameObject bomb = Instantiate(bombPrefab, Nodes[locationIndex].transform.position, Quaternion.identity);
         bomb.GetComponent<BombScript>().eventMan = GameObject.Find("EventManager");
         bomb.GetComponent<BombScript>().crowdSpawn = GameObject.Find("CrowdSpawner");
         if (!visible)
@@ -504,13 +504,13 @@ Invoke("endGame", 2f);
             // moved and the BOMB action, departure and arrival messages are re-sent.
             player.moved = true;
             helpText2.text = "Setting up bomb now. " + TurnState.countdown + " more turns to success.";
-            int AITagetNodeIndex = player.currentLoc.GetComponent<NodeCounter>().index;
+            int attackerNodeIndex = player.currentLoc.GetComponent<NodeCounter>().index;
             Debug.Log("sent bomb message");
             // Message order per turn is action, then departure, then arrival, with a delay between
             // each send.
-            sessionClient.Send(new Assets.Scripts.Network.Messages.ActionMessage(Player.MyPlayerId, "BOMB", AITagetNodeIndex));
+            sessionClient.Send(new Assets.Scripts.Network.Messages.ActionMessage(Player.MyPlayerId, "BOMB", attackerNodeIndex));
             delay();
-            sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerDepartureMessage(Assets.Scripts.Network.Messages.PlayerDepartureMessage.BuildPopulation(), AITagetNodeIndex, "BOMB"));
+            sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerDepartureMessage(Assets.Scripts.Network.Messages.PlayerDepartureMessage.BuildPopulation(), attackerNodeIndex, "BOMB"));
             delay();
             sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerArrivalMessage(Assets.Scripts.Network.Messages.PlayerArrivalMessage.BuildPopulation()));
             delay();
@@ -625,7 +625,7 @@ Invoke("endGame", 2f);
             else if (attackerBombingOption)
             {               
                 targetNode = Assets.Scripts.Player.Position.NodeForIndex(player.Attacker, nodeIndex);
-                GameObject bomb = Instantiate(bombPrefab, Nodes[nodeIndex].transform.position, Quaternion.identity) as GameObject;
+                GameObject bomb = Instantiate(bombPrefab, Nodes[nodeIndex].transform.position, Quaternion.identity);
                 bomb.GetComponent<BombScript>().eventMan = GameObject.Find("EventManager");
                 // The bomb gets the scene's event manager and crowd spawner by name. Those objects
                 // must exist under exactly these names.
@@ -637,8 +637,8 @@ Invoke("endGame", 2f);
                 ResetSelected();
                 sessionClient.Send(new Assets.Scripts.Network.Messages.ActionMessage(Player.MyPlayerId, "BOMB", nodeIndex));
                 delay();
-                int AITagetNodeIndex = player.currentLoc.GetComponent<NodeCounter>().index;
-                sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerDepartureMessage(Assets.Scripts.Network.Messages.PlayerDepartureMessage.BuildPopulation(), AITagetNodeIndex, "BOMB"));
+                int attackerNodeIndex = player.currentLoc.GetComponent<NodeCounter>().index;
+                sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerDepartureMessage(Assets.Scripts.Network.Messages.PlayerDepartureMessage.BuildPopulation(), attackerNodeIndex, "BOMB"));
                 Debug.Log("sent bomb message");
                 delay();
                 sessionClient.Send(new Assets.Scripts.Network.Messages.PlayerArrivalMessage(Assets.Scripts.Network.Messages.PlayerArrivalMessage.BuildPopulation()));
@@ -794,12 +794,12 @@ Invoke("endGame", 2f);
 
     private void UpdateSelection() // moves the GUI arrow next to the selected button
     {
-        RectTransform GOr = b[selected].GetComponent<RectTransform>();
+        RectTransform buttonRect = b[selected].GetComponent<RectTransform>();
         // Button size in world units, from the RectTransform size scaled by its lossy scale.
-        Vector3 scale = new Vector2(GOr.sizeDelta.x * GOr.lossyScale.x, GOr.sizeDelta.y * GOr.lossyScale.y);
+        Vector3 scale = new Vector2(buttonRect.sizeDelta.x * buttonRect.lossyScale.x, buttonRect.sizeDelta.y * buttonRect.lossyScale.y);
         // Places the arrow at the button's lower-left corner: centre minus half the scaled width
         // and height.
-        GUIArrow.transform.position = new Vector3(GOr.position.x - (scale.x / 2), GOr.position.y - (scale.y / 2), GOr.position.z);
+        GUIArrow.transform.position = new Vector3(buttonRect.position.x - (scale.x / 2), buttonRect.position.y - (scale.y / 2), buttonRect.position.z);
     }
 
     // 100 milliseconds seems to be a safe minimum for this
