@@ -123,9 +123,9 @@ public class PlayerScriptNoMouse : MonoBehaviour
                 }
             }
 
-// endGame runs terminateGame once after 2 seconds, on the main thread, as its engine calls need.
-gameEnder = new GameEnder(sessionClient);
-Invoke("endGame", 2f);
+            // endGame runs terminateGame once after 2 seconds, on the main thread, as its engine calls need.
+            gameEnder = new GameEnder(sessionClient);
+            Invoke("endGame", 2f);
         }
     }
 
